@@ -11,10 +11,10 @@ public class PlayerController : MonoBehaviour
 	public Human playerHuman;
 
 	[SerializeField]
-	public float minZoomValue;
+	public float minZoomValue = 12f;
 
 	[SerializeField]
-	public float initialZoomFactor;
+	public float initialZoomFactor = 8f;
 
 	public float maxDirectionMagnitude;
 	public float directionMagnitude;

@@ -29,7 +29,7 @@ public class SkinsPanel : Panel
     public Image normalSkinsButtonImage;
     public Image proSkinsButtonImage;
 
-    public float proSkinsAnchoredPosX;
+    public float proSkinsAnchoredPosX = -1080f;
 
     public Text skinAdCooldownText;
     public Text skinAdWatchProgressText;

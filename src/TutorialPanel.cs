@@ -11,10 +11,10 @@ public class TutorialPanel : Panel
     public GameObject tutorialImageWeb;
 
     [TextArea]
-    public string attackString;
+    public string attackString = "Hold the attack button to bite!";
 
     [TextArea]
-    public string sprintString;
+    public string sprintString = "Tap the skill button to dash!";
 
     public void RestartTutorialVideo()
     {

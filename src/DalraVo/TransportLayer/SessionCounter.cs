@@ -47,6 +47,7 @@ namespace DalraVo.TransportLayer
             if (paused)
             {
                 pauseTime = DateTime.Now;
+                started = true;
             }
             else
             {

@@ -3,11 +3,11 @@ using UnityEngine;
 /// <summary>
 /// Marks whether a hit landed on a Human or a Crate.
 /// </summary>
-public class AttackedTarget
+public class Target : MonoBehaviour
 {
-    public Type type;
+    public TargetType targetType;
 
-    public enum Type
+    public enum TargetType
     {
         Human,
         Crate
