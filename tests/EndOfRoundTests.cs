@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using DalraVo.TransportLayer;
+using UnityEngine;
+using Xunit;
+
+public class EndOfRoundTests : GameTest
+{
+    string AdUnit { get { return TransportLayer.MoPubAdManagerConfig.RewardedAdUnits[0].id; } }
+
+    void DieToDeadPanel()
+    {
+        Player.Die();
+        Engine.Run(2f);
+    }
+
+    [Fact]
+    public void ThePlayersDeathSavesTheStatsAndShowsThemOnTheDeadPanel()
+    {
+        StartQuietRound();
+        Human bot = BotInFrontOfPlayer();
+        bot.SetHealth(25f);
+        PlayerBites();
+        Engine.Run(3f);
+        int score = Player.score;
+        SaveManager.Instance.SetDefaultSkinColor(1);
+
+        DieToDeadPanel();
+
+        Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
+        DeadPanel deadPanel = scene.deadPanel;
+        Assert.Equal("1", deadPanel.lastKillText.text);
+        Assert.Equal(score.ToString(), deadPanel.lastPlayerScoreText.text);
+        Assert.Equal("3s", deadPanel.lastSurviveTimeText.text);
+        Assert.Equal("1", deadPanel.bestKillText.text);
+        Assert.Single(new[] { deadPanel.facebookLikeButton, deadPanel.twitterLikeButton, deadPanel.youtubeButton, deadPanel.instagramButton }, b => b.activeSelf);
+        Assert.Equal("blue", deadPanel.skinButtonAnimation.Skeleton.SkinName);
+        Assert.Equal("idle", deadPanel.skinButtonAnimation.AnimationState.Tracks.Items[0].Animation.Name);
+
+        UIManager.Instance.ShowPanel(Panel.Type.Screenshot, true, true);
+        Assert.NotNull(scene.screenshotPanel.screenshotRawImage.texture);
+        Assert.Same(CaptureScreenshot.instance.ScreenshotTexture, scene.screenshotPanel.screenshotRawImage.texture);
+
+        // A worse second round keeps the bests, and the saved state survives a reload.
+        UIManager.Instance.ReturnToPreviousPanel();
+        GameManager.Instance.StartGame();
+        DieToDeadPanel();
+        Assert.Equal("0", deadPanel.lastKillText.text);
+        Assert.Equal("1", deadPanel.bestKillText.text);
+        SaveManager.Instance.Load();
+        Assert.Equal(score, SaveManager.Instance.state.bestScore);
+    }
+
+    [Fact]
+    public void TheFreeSkinPieceShowsAnErrorWithoutConnectionOrVideo()
+    {
+        StartQuietRound();
+        DieToDeadPanel();
+        DeadPanel deadPanel = scene.deadPanel;
+
+        Application.internetReachability = NetworkReachability.NotReachable;
+        deadPanel.WatchFreeSkinPieceAd();
+        Assert.True(deadPanel.errorPopup.activeSelf);
+        Assert.Equal("No Internet Connection!", deadPanel.errorPopupText.text);
+
+        Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+        deadPanel.WatchFreeSkinPieceAd();
+        Assert.Equal("Failed to Load!", deadPanel.errorPopupText.text);
+        Engine.Run(3f);
+        Assert.False(deadPanel.errorPopup.activeSelf);
+        Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
+    }
+
+    [Fact]
+    public void AWatchedAdGivesAFreeSkinPieceAndStartsTheCooldown()
+    {
+        StartQuietRound();
+        DieToDeadPanel();
+        DeadPanel deadPanel = scene.deadPanel;
+        Assert.True(deadPanel.freeSkinPieceButton.interactable);
+
+        TransportLayer.AdManager.LoadRewardedVideo(AdUnit);
+        deadPanel.WatchFreeSkinPieceAd();
+        Assert.Equal(Panel.Type.LockUI, UIManager.Instance.GetCurrentPanelType());
+        Engine.Run(2.1f);
+        Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
+        Engine.Run(2.2f);
+
+        SkinController skin = GameManager.Instance.gatchaSkinsList.Single(s => s.gatchaSkinPieceArray.Contains(true));
+        Assert.Equal(1, skin.gatchaSkinPieceArray.Count(p => p));
+        Assert.Equal(skin.header + "\n(1/8)", deadPanel.pieceCountText.text);
+        Assert.Equal(0f, deadPanel.skinPieceNotification.anchoredPosition.x, 1);
+        Assert.False(deadPanel.freeSkinPieceButton.interactable);
+        Assert.StartsWith("05:59:5", deadPanel.freeSkinPieceCooldownText.text);
+        SaveManager.Instance.Load();
+        Assert.Single(SaveManager.Instance.state.gatchaSkinStatusList, s => s.skinName == skin.skinName && s.pieces.Count(p => p) == 1);
+
+        Engine.Run(4f);
+        Assert.Equal(800f, deadPanel.skinPieceNotification.anchoredPosition.x, 1);
+        Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
+    }
+
+    [Fact]
+    public void TheLastPieceOfASkinUnlocksItOnTheSkinUnlockPanel()
+    {
+        StartQuietRound();
+        SkinController viking = GameManager.Instance.gatchaSkinsList.Find(s => s.skinName == "viking");
+        foreach (SkinController skin in GameManager.Instance.gatchaSkinsList)
+        {
+            if (skin != viking) skin.isLocked = false;
+        }
+        for (int i = 1; i < 8; i++) SaveManager.Instance.AddGotchaPieceToSkinStatus("viking", i);
+        DieToDeadPanel();
+
+        TransportLayer.AdManager.LoadRewardedVideo(AdUnit);
+        scene.deadPanel.WatchFreeSkinPieceAd();
+        Engine.Run(9f);
+
+        Assert.False(viking.isLocked);
+        Assert.Equal(Panel.Type.SkinUnlock, UIManager.Instance.GetCurrentPanelType());
+        Assert.Same(viking.backgroundWithBody, scene.skinUnlockPanel.unlockedSkinBackgroundImage.sprite);
+        Assert.Contains(viking, GameManager.Instance.unlockedSkinList);
+
+        // Closing it resets the screen and takes the skin off the list.
+        UIManager.Instance.ReturnToPreviousPanel();
+        Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
+        Assert.Null(scene.skinUnlockPanel.unlockedSkinBackgroundImage.sprite);
+        Assert.Empty(GameManager.Instance.unlockedSkinList);
+    }
+
+    [Fact]
+    public void TheFreeSkinPieceButtonCountsDownItsCooldown()
+    {
+        StartQuietRound();
+        SaveManager.Instance.state.freeSkinPieceLastTime = DateTime.Now.AddHours(-1).ToBinary().ToString();
+        DieToDeadPanel();
+
+        Assert.False(scene.deadPanel.freeSkinPieceButton.interactable);
+        Assert.StartsWith("04:59:5", scene.deadPanel.freeSkinPieceCooldownText.text);
+
+        SaveManager.Instance.state.freeSkinPieceLastTime = DateTime.Now.AddHours(-6).ToBinary().ToString();
+        Engine.Step();
+        Assert.True(scene.deadPanel.freeSkinPieceButton.interactable);
+    }
+}
