@@ -266,6 +266,13 @@ public class Scene
         gamePanel.dashButtonGlowImage.gameObject.SetActive(false);
         gamePanel.waterIconImage.gameObject.SetActive(false);
         deadPanel.errorPopup.SetActive(false);
+        // The ad views sit inside the watch-ad panel, the countdown inside the waiting view.
+        foreach (Component part in new Component[] { skinsPanel.skinAdReadyPanel.transform, skinsPanel.skinAdWaitingPanel.transform, skinsPanel.skinAdWatchCountText, skinsPanel.skinAdPanelCharacterAnimation })
+        {
+            part.transform.SetParent(skinsPanel.watchSkinAdPanel.transform);
+        }
+        skinsPanel.skinAdCooldownText.transform.SetParent(skinsPanel.skinAdWaitingPanel.transform);
+        skinsPanel.skinAdWaitDescriptionText.transform.SetParent(skinsPanel.skinAdWaitingPanel.transform);
         skinsPanel.watchSkinAdPanel.SetActive(false);
         skinsPanel.trySkinPanel.SetActive(false);
         tutorialPanel.tutorialPlayer.gameObject.SetActive(false);
