@@ -20,7 +20,8 @@ public static class Program
 
         scene.playerController.AttackButtonDown();
         const float roundLimit = 600f;
-        int frame = 0;
+        int frame = 0, botDeaths = 0;
+        System.Collections.Generic.HashSet<Human> deadBots = new System.Collections.Generic.HashSet<Human>();
         while (frame * Engine.FrameTime < roundLimit && UIManager.Instance.GetCurrentPanelType() != Panel.Type.Dead)
         {
             if (!player.isDead)
@@ -37,6 +38,12 @@ public static class Program
 
             Engine.Step();
             frame++;
+            foreach (Human human in GameManager.Instance.humans)
+            {
+                if (human == player) continue;
+                if (human.isDead && deadBots.Add(human)) botDeaths++;
+                else if (!human.isDead) deadBots.Remove(human);
+            }
 
             if (frame % 600 == 0)
             {
@@ -45,6 +52,7 @@ public static class Program
             }
         }
 
+        Console.WriteLine("Bots killed (and respawned from the pool): " + botDeaths + "; player kills: " + GameManager.Instance.playerKillCount);
         if (player.isDead)
         {
             Console.WriteLine(player.indicatorText.text + " after " + SaveManager.Instance.state.lastSurviveTime + " s");

@@ -75,11 +75,6 @@ public class PoolManager : MonoBehaviour
         if (activeList != null) activeList.Remove(obj.transform);
     }
 
-    public List<GameObject> GetPool(string tag)
-    {
-        return poolDictionary[tag];
-    }
-
     List<Transform> GetActiveList(string tag)
     {
         switch (tag)

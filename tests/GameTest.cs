@@ -58,6 +58,16 @@ public abstract class GameTest
         return bot;
     }
 
+    protected static int ActiveChildren(Transform parent, string name)
+    {
+        int count = 0;
+        for (int i = 0; i < parent.childCount; i++)
+        {
+            if (parent.GetChild(i).name == name && parent.GetChild(i).gameObject.activeSelf) count++;
+        }
+        return count;
+    }
+
     /// <summary>One bite of the player, run to its end.</summary>
     protected void PlayerBites()
     {

@@ -88,7 +88,7 @@ public class RoundTests : GameTest
         Assert.True(bot.isSlowedDown);
         Assert.NotEqual(Color.white, bot.headAnimation.Skeleton.GetColor());
         Assert.True(bot.transform.position.y < before.y - 1f);
-        Assert.Single(PoolManager.Instance.GetPool("TakeDamageParticle"), p => p.activeSelf);
+        Assert.Equal(1, ActiveChildren(PoolManager.Instance.transform, "TakeDamageParticle"));
         Assert.Equal(2, Player.score);
     }
 
@@ -209,7 +209,7 @@ public class RoundTests : GameTest
         Assert.True(scene.playerController.isFirstCookieBitten);
         Assert.False(scene.playerController.healthFoodIndicator.gameObject.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("FirstCookieBitten"));
-        Assert.Single(PoolManager.Instance.GetPool("GainHealthParticle"), p => p.activeSelf);
+        Assert.Equal(1, ActiveChildren(Player.transform, "GainHealthParticle"));
     }
 
     [Fact]

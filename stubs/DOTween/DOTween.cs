@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Linear, InQuad, OutQuad, InOutQuad, InExpo, OutBack }
+    public enum Ease { Linear, OutQuad, InExpo, OutBack }
 
     public enum LoopType { Restart, Yoyo }
 
@@ -77,8 +77,6 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return p;
-                case Ease.InQuad: return p * p;
-                case Ease.InOutQuad: return p < 0.5f ? 2f * p * p : 1f - 2f * (1f - p) * (1f - p);
                 case Ease.InExpo: return p <= 0f ? 0f : (float)Math.Pow(2, 10 * (p - 1));
                 case Ease.OutBack:
                     float s = 1.70158f, q = p - 1f;
@@ -278,11 +276,6 @@ namespace DG.Tweening
         public static Tweener DOTime(this TrailRenderer target, float endValue, float duration)
         {
             return DOTween.To(() => target.time, t => target.time = t, endValue, duration);
-        }
-
-        public static Tweener DOScale(this Transform target, float endValue, float duration)
-        {
-            return DOTween.To(() => target.localScale, s => target.localScale = s, Vector3.one * endValue, duration);
         }
     }
 }

@@ -16,7 +16,6 @@ namespace Spine
     public class TrackEntry
     {
         public Animation Animation { get; internal set; }
-        public bool Loop { get; internal set; }
     }
 
     public class ExposedList<T>
@@ -31,7 +30,7 @@ namespace Spine
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
             if (trackIndex >= Tracks.Items.Length) Array.Resize(ref Tracks.Items, trackIndex + 1);
-            TrackEntry entry = new TrackEntry { Animation = new Animation(animationName), Loop = loop };
+            TrackEntry entry = new TrackEntry { Animation = new Animation(animationName) };
             Tracks.Items[trackIndex] = entry;
             return entry;
         }

@@ -105,16 +105,12 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 normal;
-        public Vector2 point;
     }
 
     public class Collision2D
     {
         public Collider2D collider;
-        public Collider2D otherCollider;
         public ContactPoint2D[] contacts;
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public static class Physics2D
@@ -202,8 +198,7 @@ namespace UnityEngine
             Collision2D collision = new Collision2D
             {
                 collider = other,
-                otherCollider = self,
-                contacts = new[] { new ContactPoint2D { normal = normal, point = (self.WorldCenter + other.WorldCenter) / 2f } }
+                contacts = new[] { new ContactPoint2D { normal = normal } }
             };
             Engine.Send(self.gameObject, "OnCollisionEnter2D", collision);
             Rigidbody2D rb = self.attachedRigidbody;
