@@ -104,7 +104,7 @@ public class Scene
         AddPool(poolManager, "Crate", BuildCrate(), 8);
         AddPool(poolManager, "TakeDamageParticle", BuildParticle("TakeDamageParticle", 0.5f), 20);
         GameObject gainHealthParticle = BuildParticle("GainHealthParticle", 0.8f);
-        AddPool(poolManager, "GainHealthParticle", gainHealthParticle, 5);
+        AddPool(poolManager, "GainHealthParticle", gainHealthParticle, 20);
 
         gameManager.player = player;
         gameManager.gainHealthParticlePrefab = gainHealthParticle.transform;

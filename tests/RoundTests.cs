@@ -122,9 +122,13 @@ public class RoundTests : GameTest
         Transform crate = PoolManager.Instance.activeCratesList[0];
         crate.position = Player.transform.position + new Vector3(0f, -1.4f, 0f);
         int potionsBefore = PoolManager.Instance.activeHealthPotionsList.Count;
+        Engine.Step();
+        Assert.True(scene.playerController.crateIndicator.gameObject.activeInHierarchy);
+        Assert.Same(crate, scene.playerController.crateIndicator.parent);
 
         PlayerBites();
         Assert.True(scene.playerController.isFirstCrateBitten);
+        Assert.False(scene.playerController.crateIndicator.gameObject.activeSelf);
         PlayerBites();
         Assert.True(crate.gameObject.activeSelf);
         crate.GetComponent<Crate>().TakeDamage(Player);
