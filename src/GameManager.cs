@@ -286,18 +286,12 @@ public class GameManager : MonoBehaviour
     {
         if (!isRoundStarted) return;
 
-        int activeBotCount = 0;
+        SpawnMissingBots();
+
         Human leader = null;
         foreach (Human human in humans)
         {
-            if (!human.gameObject.activeSelf) continue;
-            if (human != player) activeBotCount++;
-            if (!human.isDead && human.score > 0 && (leader == null || human.score > leader.score)) leader = human;
-        }
-
-        for (int i = activeBotCount; i < NUMBER_OF_HUMANS - 1; i++)
-        {
-            if (SpawnBot() == null) break;
+            if (human.gameObject.activeSelf && !human.isDead && human.score > 0 && (leader == null || human.score > leader.score)) leader = human;
         }
 
         foreach (Human human in humans)
@@ -306,6 +300,22 @@ public class GameManager : MonoBehaviour
             {
                 human.firstRankCursor.SetActive(human == leader);
             }
+        }
+    }
+
+    /// <summary>
+    /// Spawns bots from the pool until NUMBER_OF_HUMANS - 1 are out.
+    /// </summary>
+    void SpawnMissingBots()
+    {
+        int activeBotCount = 0;
+        foreach (Human human in humans)
+        {
+            if (human != player && human.gameObject.activeSelf) activeBotCount++;
+        }
+        for (int i = activeBotCount; i < NUMBER_OF_HUMANS - 1; i++)
+        {
+            if (SpawnBot() == null) break;
         }
     }
 
@@ -358,15 +368,7 @@ public class GameManager : MonoBehaviour
         // The first-cookie pointer needs a cookie out from the start.
         while (PoolManager.Instance.activeHealthPotionsList.Count < healthPotionCount && SpawnInArena("HealthPotion") != null) { }
 
-        int activeBotCount = 0;
-        foreach (Human human in humans)
-        {
-            if (human != player && human.gameObject.activeSelf) activeBotCount++;
-        }
-        for (int i = activeBotCount; i < NUMBER_OF_HUMANS - 1; i++)
-        {
-            if (SpawnBot() == null) break;
-        }
+        SpawnMissingBots();
 
         player.gameObject.SetActive(true);
         isRoundStarted = true;
