@@ -90,13 +90,15 @@ public class Scene
         playerController = playerObject.AddComponent<PlayerController>();
         playerController.gameCamera = gameCamera;
         playerController.playerHuman = player;
+        playerController.minZoomValue = 12f;
+        playerController.initialZoomFactor = 8f;
         follow.target = playerObject.transform;
 
         BuildUi(uiManager, gameManager);
 
         GameObject botObject = Child("Bot", prefabs);
         BuildHuman(botObject, "");
-        botObject.AddComponent<Brain>();
+        botObject.AddComponent<Brain>().movementDecisionRate = 2f;
 
         AddPool(poolManager, "Human", botObject, GameManager.NUMBER_OF_HUMANS - 1);
         AddPool(poolManager, "HealthPotion", BuildHealthPotion(), 60);
@@ -229,6 +231,7 @@ public class Scene
         firstPanel.panelType = Panel.Type.First;
         playButton = Child<ChangeScaleForButton>("PlayButton", firstPanel.transform);
         playButton.gameObject.AddComponent<Button>();
+        playButton.scaleFactor = 0.9f;
         colorSelector = Child<ColorSelector>("ColorSelector", firstPanel.transform);
 
         lockPanel = Child<Panel>("LockUIPanel", canvas);
@@ -248,6 +251,7 @@ public class Scene
 
         skinsPanel = Child<SkinsPanel>("SkinsPanel", canvas);
         skinsPanel.panelType = Panel.Type.Skins;
+        skinsPanel.proSkinsAnchoredPosX = -1080f;
 
         skinUnlockPanel = Child<SkinUnlockPanel>("SkinUnlockPanel", canvas);
         skinUnlockPanel.panelType = Panel.Type.SkinUnlock;
@@ -258,6 +262,8 @@ public class Scene
         tutorialPanel = Child<TutorialPanel>("TutorialPanel", canvas);
         tutorialPanel.panelType = Panel.Type.Tutorial;
         tutorialPanel.isAlwaysPopup = true;
+        tutorialPanel.attackString = "Hold the attack button to bite!";
+        tutorialPanel.sprintString = "Tap the skill button to dash!";
 
         foreach (MonoBehaviour ui in new MonoBehaviour[] { firstPanel, lockPanel, gamePanel, deadPanel, skinsPanel, skinUnlockPanel, screenshotPanel, tutorialPanel, colorSelector })
         {
@@ -287,7 +293,6 @@ public class Scene
         uiManager.skinsPanel = skinsPanel;
         uiManager.skinUnlockPanel = skinUnlockPanel;
         uiManager.tutorialPanel = tutorialPanel;
-        uiManager.screenshotPanel = screenshotPanel;
 
         Transform scoreboard = Child("Scoreboard", gamePanel.transform).transform;
         gameManager.attackTrailToggle = Child<Toggle>("AttackTrailToggle", canvas);

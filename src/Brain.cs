@@ -55,7 +55,7 @@ public class Brain : MonoBehaviour
     Vector2 lastNewDirection;
     Vector2 startDirection;
     public float angle;
-    public float movementDecisionRate = 2f;
+    public float movementDecisionRate;
     float movementDecisionTimer;
     float randomValue;
     float stateTimer;

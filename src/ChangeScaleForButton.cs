@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class ChangeScaleForButton : MonoBehaviour,IPointerDownHandler, IPointerUpHandler,IPointerExitHandler,IPointerEnterHandler
 {
   
-    public float scaleFactor = 0.9f;
+    public float scaleFactor;
 
     bool clicked = false;
     public void OnPointerDown(PointerEventData eventData)

@@ -29,8 +29,6 @@ public class Crate : MonoBehaviour
 
     public void TakeDamage(Human attackerHuman)
     {
-        if (selfTarget.isDestroyed) return;
-
         if (attackerHuman.pController != null && !attackerHuman.pController.isFirstCrateBitten)
         {
             attackerHuman.pController.FirstCrateBitten();
@@ -60,7 +58,7 @@ public class Crate : MonoBehaviour
             }
         }
 
-        if (hasIndicator && PlayerController.Instance != null)
+        if (hasIndicator)
         {
             PlayerController.Instance.ResetCrateIndicator();
         }

@@ -355,7 +355,6 @@ public class GameManager : MonoBehaviour
         playerCurrentLevel = 1;
         playerBodySize = minBodySize;
         comboTimer = 0f;
-        player.GetComponent<PlayerController>().comboAttackCount = 0;
 
         bool showTutorial = isFirstTutorial;
 
@@ -371,6 +370,7 @@ public class GameManager : MonoBehaviour
         SpawnMissingBots();
 
         player.gameObject.SetActive(true);
+        player.pController.comboAttackCount = 0;
         isRoundStarted = true;
 
         if (showTutorial)
@@ -478,10 +478,12 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Unlocks every locked gatcha skin with all its pieces and every locked ad skin whose watch
-    /// count is reached; each goes into unlockedSkinList and onto the SkinUnlock panel.
+    /// count is reached; unlockedSkinList then holds only what this check unlocked, each put onto
+    /// the SkinUnlock panel.
     /// </summary>
     public void CheckUnlockedSkin()
     {
+        unlockedSkinList.Clear();
         foreach (SkinController skin in gatchaSkinsList)
         {
             if (skin.isLocked && System.Array.IndexOf(skin.gatchaSkinPieceArray, false) < 0)

@@ -51,7 +51,7 @@ public class HealthPotion : MonoBehaviour
         Human ownerHuman = otherCollider.transform.parent.parent.GetComponent<Human>();
         if (ownerHuman.DrinkHealthPotion(id, healLevel) > 0)
         {
-            if (hasIndicator && PlayerController.Instance != null)
+            if (hasIndicator)
             {
                 PlayerController.Instance.ResetHealthFoodIndicator();
             }

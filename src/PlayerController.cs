@@ -11,10 +11,10 @@ public class PlayerController : MonoBehaviour
 	public Human playerHuman;
 
 	[SerializeField]
-	public float minZoomValue = 12f;
+	public float minZoomValue;
 
 	[SerializeField]
-	public float initialZoomFactor = 8f;
+	public float initialZoomFactor;
 
 	public float maxDirectionMagnitude;
 	public float directionMagnitude;

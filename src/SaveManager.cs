@@ -115,7 +115,8 @@ public class SaveState
 
     public int totalKillCount;
 
-    public string equippedSkinName;
+    // The first default skin until the colour selector picks another.
+    public string equippedSkinName = "red";
     public int defaultSkinId;
     public string freeSkinPieceLastTime;
 

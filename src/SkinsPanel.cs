@@ -29,7 +29,7 @@ public class SkinsPanel : Panel
     public Image normalSkinsButtonImage;
     public Image proSkinsButtonImage;
 
-    public float proSkinsAnchoredPosX = -1080f;
+    public float proSkinsAnchoredPosX;
 
     public Text skinAdCooldownText;
     public Text skinAdWatchProgressText;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Marks whether a hit landed on a Human or a Crate.
+/// The target that a Human or a crate presents to attacks.
 /// </summary>
 public class Target : MonoBehaviour
 {

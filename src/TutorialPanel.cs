@@ -11,10 +11,10 @@ public class TutorialPanel : Panel
     public GameObject tutorialImageWeb;
 
     [TextArea]
-    public string attackString = "Hold the attack button to bite!";
+    public string attackString;
 
     [TextArea]
-    public string sprintString = "Tap the skill button to dash!";
+    public string sprintString;
 
     public void RestartTutorialVideo()
     {

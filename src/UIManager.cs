@@ -17,7 +17,6 @@ public class UIManager : MonoBehaviour
     public SkinsPanel skinsPanel;
     public SkinUnlockPanel skinUnlockPanel;
     public TutorialPanel tutorialPanel;
-    public ScreenshotPanel screenshotPanel;
 
     Dictionary<Panel.Type, Panel> panelsByType = new Dictionary<Panel.Type, Panel>();
     Panel currentPanel;
@@ -54,7 +53,7 @@ public class UIManager : MonoBehaviour
         if (isPopup || panel.isAlwaysPopup)
         {
             panel.isCurrentlyPopup = true;
-            if (panel.filterImage != null) panel.filterImage.SetActive(showFilter);
+            panel.filterImage.SetActive(showFilter);
             popups.Remove(panel);
             popups.Add(panel);
             panel.gameObject.SetActive(true);
@@ -119,7 +118,7 @@ public class UIManager : MonoBehaviour
         Panel popup = popups[popups.Count - 1];
         popups.RemoveAt(popups.Count - 1);
         popup.isCurrentlyPopup = false;
-        if (popup.filterImage != null) popup.filterImage.SetActive(false);
+        popup.filterImage.SetActive(false);
         HidePanel(popup);
     }
 
@@ -135,6 +134,11 @@ public class UIManager : MonoBehaviour
         {
             GameManager.Instance.unlockedSkinList.RemoveAll(x => x.backgroundWithBody == skinUnlockPanel.unlockedSkinBackgroundImage.sprite);
             skinUnlockPanel.ResetSkinUnlockScreen();
+        }
+        else if (panel == skinsPanel && !GameManager.Instance.isInTryMode)
+        {
+            // Only TrySkinGameStarter, which starts the round before this panel closes, wears the try skin.
+            GameManager.Instance.trySkin = null;
         }
     }
 }

@@ -18,12 +18,13 @@ public class EndOfRoundTests : GameTest
     public void ThePlayersDeathSavesTheStatsAndShowsThemOnTheDeadPanel()
     {
         StartQuietRound();
-        Human bot = BotInFrontOfPlayer();
+        Human bot = Bots[0];
+        bot.transform.position = Player.transform.position + new Vector3(-0.3f, -1.2f, 0f);
+        Bots[1].transform.position = Player.transform.position + new Vector3(0.3f, -1.2f, 0f);
         bot.SetHealth(25f);
         PlayerBites();
         Engine.Run(3f);
         int score = Player.score;
-        SaveManager.Instance.SetDefaultSkinColor(1);
 
         DieToDeadPanel();
 
@@ -34,7 +35,8 @@ public class EndOfRoundTests : GameTest
         Assert.Equal("3s", deadPanel.lastSurviveTimeText.text);
         Assert.Equal("1", deadPanel.bestKillText.text);
         Assert.Single(new[] { deadPanel.facebookLikeButton, deadPanel.twitterLikeButton, deadPanel.youtubeButton, deadPanel.instagramButton }, b => b.activeSelf);
-        Assert.Equal("blue", deadPanel.skinButtonAnimation.Skeleton.SkinName);
+        // A fresh save wears the first default skin.
+        Assert.Equal("red", deadPanel.skinButtonAnimation.Skeleton.SkinName);
         Assert.Equal("idle", deadPanel.skinButtonAnimation.AnimationState.Tracks.Items[0].Animation.Name);
 
         UIManager.Instance.ShowPanel(Panel.Type.Screenshot, true, true);
@@ -47,6 +49,9 @@ public class EndOfRoundTests : GameTest
         DieToDeadPanel();
         Assert.Equal("0", deadPanel.lastKillText.text);
         Assert.Equal("1", deadPanel.bestKillText.text);
+        Assert.Equal(score.ToString(), deadPanel.bestPlayerScoreText.text);
+        Assert.Equal("3s", deadPanel.bestSurviveTimeText.text);
+        Assert.Equal("x2", deadPanel.bestMaxComboText.text);
         SaveManager.Instance.Load();
         Assert.Equal(score, SaveManager.Instance.state.bestScore);
     }
@@ -98,6 +103,10 @@ public class EndOfRoundTests : GameTest
         Engine.Run(4f);
         Assert.Equal(800f, deadPanel.skinPieceNotification.anchoredPosition.x, 1);
         Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
+
+        SaveManager.Instance.state.freeSkinPieceLastTime = DateTime.Now.AddHours(-6).ToBinary().ToString();
+        Engine.Step();
+        Assert.True(deadPanel.freeSkinPieceButton.interactable);
     }
 
     [Fact]
@@ -126,20 +135,5 @@ public class EndOfRoundTests : GameTest
         Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
         Assert.Null(scene.skinUnlockPanel.unlockedSkinBackgroundImage.sprite);
         Assert.Empty(GameManager.Instance.unlockedSkinList);
-    }
-
-    [Fact]
-    public void TheFreeSkinPieceButtonCountsDownItsCooldown()
-    {
-        StartQuietRound();
-        SaveManager.Instance.state.freeSkinPieceLastTime = DateTime.Now.AddHours(-1).ToBinary().ToString();
-        DieToDeadPanel();
-
-        Assert.False(scene.deadPanel.freeSkinPieceButton.interactable);
-        Assert.StartsWith("04:59:5", scene.deadPanel.freeSkinPieceCooldownText.text);
-
-        SaveManager.Instance.state.freeSkinPieceLastTime = DateTime.Now.AddHours(-6).ToBinary().ToString();
-        Engine.Step();
-        Assert.True(scene.deadPanel.freeSkinPieceButton.interactable);
     }
 }

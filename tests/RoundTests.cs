@@ -61,11 +61,15 @@ public class RoundTests : GameTest
         Engine.Run(0.5f);
         Assert.False(Player.isAttacking);
 
+        // Two slots are enough. Running the way it dashes, only the dash moves the player.
         Vector3 start = Player.transform.position;
+        Player.stamina = 50f;
+        CnInputManager.SetAxis("Vertical", -1f);
         scene.playerController.SkillButtonClick();
-        Assert.Equal(50f, Player.stamina, 1);
+        Assert.Equal(0f, Player.stamina, 1);
         Engine.Run(0.2f);
-        Assert.True(Vector3.Distance(start, Player.transform.position) > 2f);
+        Assert.InRange(Vector3.Distance(start, Player.transform.position), 2.9f, 3.3f);
+        CnInputManager.SetAxis("Vertical", 0f);
         Engine.Run(1f);
 
         Player.stamina = 10f;
@@ -79,15 +83,18 @@ public class RoundTests : GameTest
     {
         StartQuietRound();
         Human bot = BotInFrontOfPlayer();
-        Vector3 before = bot.transform.position;
+        bot.rgbd.velocity = new Vector2(3f, 0f);
 
         Player.MeleeAttack();
-        Engine.Run(0.2f);
+        while (bot.health == 100f) Engine.Step();
+        Vector3 bitten = bot.transform.position;
+        Engine.Run(GameManager.Instance.knockbackDuration);
 
         Assert.Equal(75f, bot.health, 1);
         Assert.True(bot.isSlowedDown);
         Assert.NotEqual(Color.white, bot.headAnimation.Skeleton.GetColor());
-        Assert.True(bot.transform.position.y < before.y - 1f);
+        // The push ends knockbackFactor from where it was bitten; its own velocity waits.
+        Assert.Equal(GameManager.Instance.knockbackFactor, Vector3.Distance(bitten, bot.transform.position), 1);
         Assert.Equal(1, ActiveChildren(PoolManager.Instance.transform, "TakeDamageParticle"));
         Assert.Equal(2, Player.score);
     }
@@ -153,10 +160,12 @@ public class RoundTests : GameTest
         Assert.Equal("Level 2", scene.playerController.levelBarText.text);
         Assert.Equal(1.3f, Player.bodySize, 2);
         Assert.Equal(1.3f, Player.body.localScale.x, 2);
-        Assert.Equal(1.3f, Player.attackDamage, 2);
         Assert.True(Player.normalMovementSpeed < speed);
         Assert.True(scene.gameCamera.orthographicSize > GameManager.Instance.defaultCameraOrthoSize);
         Assert.Equal(2, GameManager.Instance.playerCurrentLevel);
+        Human bot = BotInFrontOfPlayer();
+        PlayerBites();
+        Assert.Equal(100f - 25f * 1.3f, bot.health, 1);
 
         Player.GainScore(0, 0, true, 100f);
         Assert.Equal(7, Player.currentLevel);
@@ -169,8 +178,8 @@ public class RoundTests : GameTest
     {
         StartQuietRound();
         Human bot = BotInFrontOfPlayer();
-        bot.score = 500;
-        Engine.Step();
+        bot.GainScore(0, 0, false, 50f);
+        Engine.Run(1.1f);
         Assert.True(bot.firstRankCursor.activeSelf);
         Assert.Single(GameManager.Instance.humans, h => h.firstRankCursor.activeSelf);
 
@@ -178,6 +187,8 @@ public class RoundTests : GameTest
         PlayerBites();
 
         Assert.Equal(scene.gamePanel.kingKillString, scene.gamePanel.killText.text);
+        // A kill scores 10 per unit of the victim's size (2.8 here), besides the cookies it spills.
+        Assert.InRange(Player.score, 28, 36);
     }
 
     [Fact]
@@ -225,6 +236,12 @@ public class RoundTests : GameTest
         Assert.Equal(1, Player.DrinkHealthPotion(42, 2));
         Assert.Equal(0, Player.DrinkHealthPotion(42, 2));
         Assert.Equal(22.5f, Player.health, 1);
+
+        // From level 6 a heal-level-2 potion heals double.
+        Player.GainScore(0, 0, false, 56f);
+        Player.SetHealth(10f);
+        Player.DrinkHealthPotion(43, 2);
+        Assert.Equal(35f, Player.health, 1);
     }
 
     [Fact]
@@ -246,14 +263,20 @@ public class RoundTests : GameTest
     public void ParticlesGoBackToThePoolWhenTheyStop()
     {
         StartQuietRound();
-        GameObject particle = PoolManager.Instance.Spawn("TakeDamageParticle", Vector3.zero, Quaternion.identity);
+        Player.SetHealth(50f);
+        Player.DrinkHealthPotion(1, 1);
+        Transform particle = null;
+        for (int i = 0; i < Player.transform.childCount; i++)
+        {
+            if (Player.transform.GetChild(i).name == "GainHealthParticle") particle = Player.transform.GetChild(i);
+        }
 
-        Engine.Run(0.3f);
-        Assert.True(particle.activeSelf);
-        Engine.Run(0.3f);
+        Engine.Run(0.5f);
+        Assert.True(particle.gameObject.activeSelf);
+        Engine.Run(0.5f);
 
-        Assert.False(particle.activeSelf);
-        Assert.Equal(PoolManager.Instance.transform, particle.transform.parent);
+        Assert.False(particle.gameObject.activeSelf);
+        Assert.Same(PoolManager.Instance.transform, particle.parent);
     }
 
     [Fact]
@@ -270,20 +293,15 @@ public class RoundTests : GameTest
     }
 
     [Fact]
-    public void DamageGrowsWithTheAttackersLevelAndATutorialBotOffScreenIsSafeFromBots()
+    public void ATutorialBotOffScreenIsSafeFromBotsButNotFromThePlayer()
     {
         StartQuietRound();
         Human attacker = Bots[0], victim = Bots[1];
-        attacker.score = 30;
-        attacker.UpdateLevelValues(true);
-
-        Assert.False(victim.TakeDamage(attacker, attacker.attackDamage, Vector2.down));
-        Assert.Equal(100f - 25f * 1.3f, victim.health, 1);
 
         victim.isSetForTutorial = true;
         victim.headAnimationRenderer.isVisible = false;
         Assert.False(victim.TakeDamage(attacker, 10f, Vector2.down));
-        Assert.Equal(100f - 25f * 1.3f, victim.health, 1);
+        Assert.Equal(100f, victim.health, 1);
         Assert.True(victim.TakeDamage(Player, 10f, Vector2.down));
         Assert.True(victim.isDead);
     }
@@ -292,13 +310,14 @@ public class RoundTests : GameTest
     public void ThePlayerSpawnsAwayFromTheBotsWhichComeBackOutsideItsSquare()
     {
         StartQuietRound();
-        Vector3 crowd = Player.transform.position;
-        foreach (Human bot in Bots) bot.transform.position = crowd + new Vector3(1f, 1f, 0f);
+        // Bots 20 apart: every spot at least 12 from them has one within 15, which must go.
+        List<Human> bots = Bots;
+        for (int i = 0; i < bots.Count; i++) bots[i].transform.position = new Vector3(-20f + 20f * (i % 3), -20f + 20f * (i / 3), 0f);
 
         Player.gameObject.SetActive(false);
         Player.gameObject.SetActive(true);
 
-        Assert.True(Vector2.Distance(Player.transform.position, crowd) >= 12f);
+        Assert.True(Bots.Count < bots.Count);
         Assert.All(Bots, b => Assert.True(Vector2.Distance(b.transform.position, Player.transform.position) >= 15f));
         Engine.Step();
         Assert.Equal(GameManager.NUMBER_OF_HUMANS - 1, Bots.Count);

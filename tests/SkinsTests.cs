@@ -69,12 +69,32 @@ public class SkinsTests : GameTest
         Assert.False(panel.watchSkinAdPanel.activeSelf);
         Assert.True(panel.skinsScrollView.activeSelf);
         Assert.Null(GameManager.Instance.tempAdSkin);
+
+        // A later piece that completes no skin brings no unlock screen back.
+        GameManager.Instance.isFirstTutorial = false;
+        GameManager.Instance.StartGame();
+        Player.Die();
+        Engine.Run(2f);
+        TransportLayer.AdManager.LoadRewardedVideo(AdUnit);
+        scene.deadPanel.WatchFreeSkinPieceAd();
+        Engine.Run(9f);
+        Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
     }
 
     [Fact]
     public void ATriedSkinIsWornForOneRoundOnly()
     {
         GameManager.Instance.isFirstTutorial = false;
+        // A try that is backed out of dresses no round.
+        UIManager.Instance.ShowPanel(Panel.Type.Skins, false, false);
+        scene.skinsPanel.OpenTrySkinPanel(Skin("pirate"));
+        scene.skinsPanel.CloseTrySkinPanel();
+        UIManager.Instance.ReturnToPreviousPanel();
+        GameManager.Instance.StartGame();
+        Assert.Equal("red", Player.headAnimation.Skeleton.SkinName);
+        Player.Die();
+        Engine.Run(2f);
+
         UIManager.Instance.ShowPanel(Panel.Type.Skins, false, false);
         scene.skinsPanel.OpenTrySkinPanel(Skin("viking"));
         Assert.True(scene.skinsPanel.trySkinPanel.activeSelf);
@@ -151,7 +171,12 @@ public class SkinsTests : GameTest
 
         Assert.True(webScene.deadPanel.matchResultsWeb.activeSelf);
         Assert.False(webScene.deadPanel.matchResults.activeSelf);
-        Assert.Same(webScene.deadPanel.lastKillTextWeb, webScene.deadPanel.lastKillText);
         Assert.True(webScene.skinsPanel.skinsNextButton.activeSelf);
+        StartRound();
+        Engine.Run(3.5f);
+        webScene.player.Die();
+        Engine.Run(2f);
+        Assert.Equal("3s", webScene.deadPanel.lastSurviveTimeTextWeb.text);
+        Assert.Equal("3s", webScene.deadPanel.bestSurviveTimeTextWeb.text);
     }
 }

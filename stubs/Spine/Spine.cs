@@ -71,7 +71,6 @@ namespace Spine.Unity
         public float timeScale = 1f;
         public Skeleton Skeleton { get { return skeleton ?? (skeleton = new Skeleton()); } }
         public AnimationState state { get { return animationState ?? (animationState = new AnimationState()); } }
-        public AnimationState AnimationState { get { return state; } }
     }
 
     public class SkeletonGraphic : Behaviour

@@ -1,5 +1,5 @@
 // Stand-in for Unity's small services: PlayerPrefs (in memory), Debug (standard output),
-// Application (settable reachability and platform), Resources, Screen, ScreenCapture (a blank
+// Application (settable reachability and platform), Resources, ScreenCapture (a blank
 // texture) and the inspector attributes.
 using System;
 using System.Collections.Generic;
@@ -43,15 +43,9 @@ namespace UnityEngine
         public static object UnloadUnusedAssets() { GC.Collect(); return null; }
     }
 
-    public static class Screen
-    {
-        public static int width = 1080;
-        public static int height = 1920;
-    }
-
     public static class ScreenCapture
     {
-        public static Texture2D CaptureScreenshotAsTexture() { return new Texture2D(Screen.width, Screen.height); }
+        public static Texture2D CaptureScreenshotAsTexture() { return new Texture2D(); }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -63,14 +57,12 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class TextAreaAttribute : Attribute
     {
         public TextAreaAttribute() { }
-        public TextAreaAttribute(int minLines, int maxLines) { }
     }
 }

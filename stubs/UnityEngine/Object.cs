@@ -38,12 +38,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Clone(original, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Clone(original, position, rotation);
+            return (T)Cloner.Clone(original);
         }
 
         public static void Destroy(Object obj)
@@ -65,8 +60,6 @@ namespace UnityEngine
 
         public string tag = "Untagged";
         public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -204,12 +197,10 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
         public override string name
         {
             get { return owner.name; }
-            set { owner.name = value; }
         }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
@@ -298,7 +289,7 @@ namespace UnityEngine
     /// </summary>
     static class Cloner
     {
-        public static Object Clone(Object original, Vector3? position, Quaternion? rotation)
+        public static Object Clone(Object original)
         {
             GameObject root = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
@@ -341,8 +332,6 @@ namespace UnityEngine
             }
 
             GameObject rootCopy = (GameObject)map[root];
-            if (position.HasValue) rootCopy.transform.position = position.Value;
-            if (rotation.HasValue) rootCopy.transform.rotation = rotation.Value;
             bool active = rootCopy.activeSelf;
             rootCopy.SetActiveSilently(false);
             if (active) rootCopy.SetActive(true);

@@ -1,5 +1,6 @@
-// Stand-in for Unity's 2D physics, with no solver: rigidbodies move by their velocity, colliders
-// overlap in world space, and new overlaps send OnTriggerEnter2D / OnCollisionEnter2D.
+// Stand-in for Unity's 2D physics, with no solver: rigidbodies move by their velocity or to a
+// MovePosition target, colliders overlap in world space, and new overlaps send OnTriggerEnter2D /
+// OnCollisionEnter2D.
 using System;
 using System.Collections.Generic;
 
@@ -24,7 +25,10 @@ namespace UnityEngine
             set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
         }
 
-        public void MovePosition(Vector2 target) { position = target; }
+        internal Vector2? moveTarget;
+
+        /// <summary>The next physics step puts the body there, in place of its velocity's move.</summary>
+        public void MovePosition(Vector2 target) { moveTarget = target; }
     }
 
     public class Collider2D : Behaviour
@@ -147,9 +151,13 @@ namespace UnityEngine
         {
             foreach (GameObject go in Engine.objects.ToArray())
             {
-                if (!go.activeInHierarchy) continue;
                 Rigidbody2D rb = go.GetComponent<Rigidbody2D>();
-                if (rb != null && rb.simulated && !rb.isKinematic && rb.velocity != Vector2.zero) rb.position = rb.position + rb.velocity * deltaTime;
+                if (rb == null) continue;
+                Vector2? moveTarget = rb.moveTarget;
+                rb.moveTarget = null;
+                if (!go.activeInHierarchy || !rb.simulated) continue;
+                if (moveTarget.HasValue) rb.position = moveTarget.Value;
+                else if (!rb.isKinematic && rb.velocity != Vector2.zero) rb.position = rb.position + rb.velocity * deltaTime;
             }
 
             List<Collider2D> colliders = ActiveColliders();

@@ -4,19 +4,12 @@ namespace UnityEngine
 {
     public class Sprite : Object { }
 
-    public class Texture : Object
-    {
-        public int width, height;
-    }
+    public class Texture : Object { }
 
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
+    public class Texture2D : Texture { }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         /// <summary>Whether a camera sees it; set by the host or a test.</summary>
         public bool isVisible = true;
         public int sortingOrder;
@@ -24,7 +17,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
         public Vector2 size = Vector2.one;
     }
@@ -83,10 +75,8 @@ namespace UnityEngine
 
         public MainModule main { get { return new MainModule(this); } }
         public ShapeModule shape { get { return new ShapeModule(this); } }
-        public bool isPlaying { get { return playing; } }
 
         public void Play() { playing = true; elapsed = 0f; }
-        public void Stop() { playing = false; }
 
         internal override void OnActivated() { Play(); }
         internal override void OnDeactivated() { playing = false; }
