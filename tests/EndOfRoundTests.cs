@@ -135,5 +135,14 @@ public class EndOfRoundTests : GameTest
         Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
         Assert.Null(scene.skinUnlockPanel.unlockedSkinBackgroundImage.sprite);
         Assert.Empty(GameManager.Instance.unlockedSkinList);
+
+        // A later piece of another skin does not unlock viking again.
+        GameManager.Instance.gatchaSkinsList.Find(s => s.skinName == "pirate").isLocked = true;
+        SaveManager.Instance.state.freeSkinPieceLastTime = DateTime.Now.AddHours(-6).ToBinary().ToString();
+        Engine.Step();
+        TransportLayer.AdManager.LoadRewardedVideo(AdUnit);
+        scene.deadPanel.WatchFreeSkinPieceAd();
+        Engine.Run(9f);
+        Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
     }
 }
