@@ -1,5 +1,5 @@
 // Stand-in for Unity's math types (Vector2, Vector3, Quaternion, Color, Mathf, Random, Gradient):
-// only the members the game calls, with Unity's semantics.
+// only the members the game calls, with Unity's semantics, and ToString for the tests' messages.
 using System;
 
 namespace UnityEngine
