@@ -137,7 +137,8 @@ public class UIManager : MonoBehaviour
         }
         else if (panel == skinsPanel && !GameManager.Instance.isInTryMode)
         {
-            // Only TrySkinGameStarter, which starts the round before this panel closes, wears the try skin.
+            // Only TrySkinGameStarter, which starts the round before this panel closes, wears the
+            // try skin.
             GameManager.Instance.trySkin = null;
         }
     }

@@ -6,14 +6,6 @@ using Xunit;
 
 public class EndOfRoundTests : GameTest
 {
-    string AdUnit { get { return TransportLayer.MoPubAdManagerConfig.RewardedAdUnits[0].id; } }
-
-    void DieToDeadPanel()
-    {
-        Player.Die();
-        Engine.Run(2f);
-    }
-
     [Fact]
     public void ThePlayersDeathSavesTheStatsAndShowsThemOnTheDeadPanel()
     {
@@ -121,9 +113,7 @@ public class EndOfRoundTests : GameTest
         for (int i = 1; i < 8; i++) SaveManager.Instance.AddGotchaPieceToSkinStatus("viking", i);
         DieToDeadPanel();
 
-        TransportLayer.AdManager.LoadRewardedVideo(AdUnit);
-        scene.deadPanel.WatchFreeSkinPieceAd();
-        Engine.Run(9f);
+        WinAFreeSkinPiece();
 
         Assert.False(viking.isLocked);
         Assert.Equal(Panel.Type.SkinUnlock, UIManager.Instance.GetCurrentPanelType());
@@ -140,9 +130,7 @@ public class EndOfRoundTests : GameTest
         GameManager.Instance.gatchaSkinsList.Find(s => s.skinName == "pirate").isLocked = true;
         SaveManager.Instance.state.freeSkinPieceLastTime = DateTime.Now.AddHours(-6).ToBinary().ToString();
         Engine.Step();
-        TransportLayer.AdManager.LoadRewardedVideo(AdUnit);
-        scene.deadPanel.WatchFreeSkinPieceAd();
-        Engine.Run(9f);
+        WinAFreeSkinPiece();
         Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DalraVo.TransportLayer;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,8 @@ public abstract class GameTest
     }
 
     protected Human Player { get { return scene.player; } }
+
+    protected static string AdUnit { get { return TransportLayer.MoPubAdManagerConfig.RewardedAdUnits[0].id; } }
 
     protected List<Human> Bots
     {
@@ -66,6 +69,24 @@ public abstract class GameTest
             if (parent.GetChild(i).name == name && parent.GetChild(i).gameObject.activeSelf) count++;
         }
         return count;
+    }
+
+    /// <summary>The player dies and the Dead panel comes up.</summary>
+    protected void DieToDeadPanel()
+    {
+        Player.Die();
+        Engine.Run(2f);
+    }
+
+    /// <summary>
+    /// On the Dead panel: a ready video is watched for a free skin piece, and its notification
+    /// comes and goes.
+    /// </summary>
+    protected void WinAFreeSkinPiece()
+    {
+        TransportLayer.AdManager.LoadRewardedVideo(AdUnit);
+        scene.deadPanel.WatchFreeSkinPieceAd();
+        Engine.Run(9f);
     }
 
     /// <summary>One bite of the player, run to its end.</summary>

@@ -24,8 +24,7 @@ public class RoundTests : GameTest
         Assert.Equal(bots.Count, new HashSet<string>(bots.ConvertAll(b => b.humanName)).Count);
         Assert.DoesNotContain(bots, b => Vector2.Distance(b.transform.position, Player.transform.position) < 12f);
 
-        Player.Die();
-        Engine.Run(2f);
+        DieToDeadPanel();
         GameManager.Instance.StartGame();
         Assert.Equal(Panel.Type.Game, UIManager.Instance.GetCurrentPanelType());
         Assert.False(scene.tutorialPanel.gameObject.activeSelf);

@@ -5,8 +5,6 @@ using Xunit;
 
 public class SkinsTests : GameTest
 {
-    string AdUnit { get { return TransportLayer.MoPubAdManagerConfig.RewardedAdUnits[0].id; } }
-
     SkinController Skin(string name) { return GameManager.Instance.skinsList.Find(s => s.skinName == name); }
 
     [Fact]
@@ -73,11 +71,8 @@ public class SkinsTests : GameTest
         // A later piece that completes no skin brings no unlock screen back.
         GameManager.Instance.isFirstTutorial = false;
         GameManager.Instance.StartGame();
-        Player.Die();
-        Engine.Run(2f);
-        TransportLayer.AdManager.LoadRewardedVideo(AdUnit);
-        scene.deadPanel.WatchFreeSkinPieceAd();
-        Engine.Run(9f);
+        DieToDeadPanel();
+        WinAFreeSkinPiece();
         Assert.Equal(Panel.Type.Dead, UIManager.Instance.GetCurrentPanelType());
     }
 
@@ -92,8 +87,7 @@ public class SkinsTests : GameTest
         UIManager.Instance.ReturnToPreviousPanel();
         GameManager.Instance.StartGame();
         Assert.Equal("red", Player.headAnimation.Skeleton.SkinName);
-        Player.Die();
-        Engine.Run(2f);
+        DieToDeadPanel();
 
         UIManager.Instance.ShowPanel(Panel.Type.Skins, false, false);
         scene.skinsPanel.OpenTrySkinPanel(Skin("viking"));
@@ -106,8 +100,7 @@ public class SkinsTests : GameTest
         Assert.True(GameManager.Instance.isInTryMode);
         Assert.Equal("viking", Player.headAnimation.Skeleton.SkinName);
 
-        Player.Die();
-        Engine.Run(2f);
+        DieToDeadPanel();
         GameManager.Instance.StartGame();
         Assert.False(GameManager.Instance.isInTryMode);
         Assert.Equal("red", Player.headAnimation.Skeleton.SkinName);
