@@ -41,16 +41,17 @@ public class AIManager : MonoBehaviour
         if (isHuman)
         {
             // Seed with whichever of the first two entries is not the caller. The loop starts at
-            // 1, so index 0 is only reachable as the seed.
+            // 1, so index 0 is only reachable as the seed; an inactive seed counts as infinitely
+            // far, so it is only returned when no active rival is left.
             if (myName == humans[0].humanName)
             {
                 nearestHuman = humans[1];
-                nearestDistance = Vector3.Distance(humans[1].transform.position, myPosition);
+                nearestDistance = humans[1].gameObject.activeSelf ? Vector3.Distance(humans[1].transform.position, myPosition) : Mathf.Infinity;
             }
             else
             {
                 nearestHuman = humans[0];
-                nearestDistance = Vector3.Distance(humans[0].transform.position, myPosition);
+                nearestDistance = humans[0].gameObject.activeSelf ? Vector3.Distance(humans[0].transform.position, myPosition) : Mathf.Infinity;
             }
 
             for (int i = 1; i < humans.Count; i++)
@@ -69,7 +70,7 @@ public class AIManager : MonoBehaviour
         else
         {
             nearestHuman = humans[0];
-            nearestDistance = Vector3.Distance(humans[0].transform.position, myPosition);
+            nearestDistance = humans[0].gameObject.activeSelf ? Vector3.Distance(humans[0].transform.position, myPosition) : Mathf.Infinity;
             for (int i = 1; i < humans.Count; i++)
             {
                 if (humans[i].gameObject.activeSelf)

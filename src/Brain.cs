@@ -811,8 +811,7 @@ public class Brain : MonoBehaviour
         if (state == AIState.Tutorial)
         {
             // In the tutorial, any hit other than the player's body or attack trigger causes a
-            // dash. isCollisionProcessed then stays true until OnEnable, so later collisions skip
-            // the tag handling below.
+            // dash, and isCollisionProcessed makes this collision skip the tag handling below.
             if (other.collider != GameManager.Instance.player.bodyCollider 
                 && other.collider != GameManager.Instance.player.attackTrigger)
             {
@@ -921,9 +920,9 @@ public class Brain : MonoBehaviour
                 }
                 isCollisionProcessed = true;
             }
-           
-            isCollisionProcessed = false;
         }
+
+        isCollisionProcessed = false;
 
         
 

@@ -338,6 +338,7 @@ public class DeadPanel : Panel
         facebookLikeButton.SetActive (false);
         twitterLikeButton.SetActive (false);
         youtubeButton.SetActive (false);
+        instagramButton.SetActive (false);
         crossPromotionPanel.SetActive (false);
         deadPanelTitle.SetActive (false);
         DisableRateButton ();
@@ -356,7 +357,7 @@ public class DeadPanel : Panel
 
     public void SetNewIconOnSkinsButton () 
     {
-        skinsButtonNewIcon.SetActive (false);
+        skinsButtonNewIcon.SetActive (true);
     }
 
     public void WriteLastScores () 

@@ -1066,9 +1066,9 @@ public class Human : MonoBehaviour
 
             drunkHealthPotionIdList.Clear();
 
-            // The dash cooldown only applies when attackCooldownDuration is positive. Otherwise
-            // canAttack stays false after a dash.
-            if (isDashAttack && GameManager.Instance.attackCooldownDuration > 0f)
+            // The dash cooldown gives canAttack back after attackCooldownDuration, at once when
+            // that is zero.
+            if (isDashAttack && GameManager.Instance.attackCooldownDuration >= 0f)
             {
                 if (dashAttackCooldownCoroutine != null) { StopCoroutine(dashAttackCooldownCoroutine); }
                 dashAttackCooldownCoroutine = StartCoroutine(DashAttackCooldownCoroutine());
@@ -1355,6 +1355,7 @@ public class Human : MonoBehaviour
 
         // Gain Score
         score += tempGainedScore;
+        bool isLevellingUp = WillLevelUp();
         UpdateLevelValues();
 
         comboAttackCount += attackCount;
@@ -1387,7 +1388,7 @@ public class Human : MonoBehaviour
             {
                 UIManager.Instance.gamePanel.CrateBonusScoreAnim(tempGainedScore);
             }
-            else if (!WillLevelUp())
+            else if (!isLevellingUp)
             {
                 bool hasAttackText = false;
                 if (attackCount > 0) { hasAttackText = true; }

@@ -190,7 +190,7 @@ public class PlayerController : MonoBehaviour
 				// asked for it, so the arrow tween is not restarted every frame.
 				if(lastNearestHealthPotion != nearestHealthPotion || isHealthFoodIndicatorReset)
 				{
-					if(nearestHealthPotion.gameObject.activeInHierarchy)
+					if(nearestHealthPotion != null && nearestHealthPotion.gameObject.activeInHierarchy)
 					{
 						ResetHealthFoodIndicator();
 						isHealthFoodIndicatorReset = false;
@@ -213,7 +213,7 @@ public class PlayerController : MonoBehaviour
 
 				if (lastNearestCrate != nearestCrate  || isCrateIndicatorReset)
 				{
-					if (nearestCrate.gameObject.activeInHierarchy)
+					if (nearestCrate != null && nearestCrate.gameObject.activeInHierarchy)
 					{
 						ResetCrateIndicator();
 						isCrateIndicatorReset = false;

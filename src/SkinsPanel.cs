@@ -249,7 +249,8 @@ public class SkinsPanel : Panel
         // After the unlock branch, CloseSkinAdPanel has already set tempAdSkin to null, so the
         // call below receives null and its loop skips every skin.
         CheckForRewardLoad(GameManager.Instance.tempAdSkin);
-        GameManager.Instance.tempAdSkin = null;
+        // An ad panel that stays open keeps its skin for Update's countdown.
+        if (!watchSkinAdPanel.activeSelf) GameManager.Instance.tempAdSkin = null;
     }
 
     /// <summary>

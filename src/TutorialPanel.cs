@@ -27,14 +27,14 @@ public class TutorialPanel : Panel
     }
 
     /// <summary>
-    /// Runs forever, showing the attack hint from frame 0 and the sprint hint from frame 90; it
-    /// depends on the player looping back to frame 0.
+    /// Runs forever, showing the attack hint before frame 90 and the sprint hint from frame 90; it
+    /// depends on the player looping back to the start.
     /// </summary>
     public IEnumerator ChangeTutorialTextCoroutine()
     {
         while (true)
         {
-            yield return new WaitUntil(() => tutorialPlayer.frame == 0);
+            yield return new WaitUntil(() => tutorialPlayer.frame < 90);
 
             tutorialText.text = attackString;
 

@@ -127,6 +127,10 @@ public class BotTests : GameTest
         Assert.Same(Player, AIManager.Instance.RequestClosestHuman(Player.transform.position, Player.humanName, false));
         nearer.gameObject.SetActive(false);
         Assert.Same(near, AIManager.Instance.RequestClosestHuman(Player.transform.position, Player.humanName, true));
+        // The first entry, the player, is no answer while inactive, however close.
+        Player.gameObject.SetActive(false);
+        Assert.Same(near, AIManager.Instance.RequestClosestHuman(Player.transform.position, Bots[1].humanName, true));
+        Assert.Same(near, AIManager.Instance.RequestClosestHuman(Player.transform.position, Player.humanName, false));
 
         Transform cookie = PoolManager.Instance.activeHealthPotionsList[3];
         cookie.position = new Vector3(33f, 33f, 0f);

@@ -71,6 +71,15 @@ public class RoundTests : GameTest
         CnInputManager.SetAxis("Vertical", 0f);
         Engine.Run(1f);
 
+        // With no attack cooldown set, the player can dash again right after a dash.
+        GameManager.Instance.attackCooldownDuration = 0f;
+        GameManager.Instance.attackCooldownWFS = new WaitForSeconds(0f);
+        Player.stamina = 100f;
+        scene.playerController.SkillButtonClick();
+        Engine.Run(1.5f);
+        Assert.True(Player.canAttack);
+        Assert.False(Player.trail.gameObject.activeSelf);
+
         Player.stamina = 10f;
         scene.playerController.SkillButtonClick();
         Assert.False(Player.isAttacking);
@@ -208,12 +217,16 @@ public class RoundTests : GameTest
     [Fact]
     public void ABittenCookieHealsAndScoresOnceAndTheFirstOneClearsItsPointer()
     {
+        // With no cookie or crate out, the pointers wait for one.
+        GameManager.Instance.healthPotionCount = 0;
+        GameManager.Instance.crateCount = 0;
         StartQuietRound();
+        Engine.Step();
+        Assert.False(scene.playerController.healthFoodIndicator.gameObject.activeSelf);
+        Transform cookie = PoolManager.Instance.Spawn("HealthPotion", Player.transform.position + new Vector3(0f, -1f, 0f), Quaternion.identity).transform;
         Engine.Step();
         Assert.True(scene.playerController.healthFoodIndicator.gameObject.activeSelf);
         Player.SetHealth(50f);
-        Transform cookie = PoolManager.Instance.activeHealthPotionsList[0];
-        cookie.position = Player.transform.position + new Vector3(0f, -1f, 0f);
 
         PlayerBites();
 

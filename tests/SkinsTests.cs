@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using DalraVo.TransportLayer;
 using UnityEngine;
 using Xunit;
@@ -58,6 +59,12 @@ public class SkinsTests : GameTest
                 Assert.Equal("(" + watch + "/3)", panel.skinAdWatchCountText.text);
                 Assert.Equal("New video is coming in:", panel.skinAdWaitDescriptionText.text);
                 Assert.True(medic.isLocked);
+                // The open panel leaves its countdown once the cooldown is over.
+                DateTime watched = DateTime.Now.AddHours(-medic.adWatchCooldown);
+                PlayerPrefs.SetString(medic.skinName + "AdTime", watched.ToBinary().ToString());
+                typeof(SkinsPanel).GetField("tempAdDateTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, watched);
+                Engine.Step();
+                Assert.Equal("There is no video :(\nCheck back soon!", panel.skinAdWaitDescriptionText.text);
             }
         }
 
