@@ -88,7 +88,7 @@ public class AIManager : MonoBehaviour
     }
 
     List<Transform> actives;
-    float nearestDistance1;
+    float nearestPotionDistance;
     Vector3 nearestPotion;
     /// <summary>
     /// Distances use Vector2, so z is ignored. With no active potions the previous result of either
@@ -100,13 +100,13 @@ public class AIManager : MonoBehaviour
         if (actives.Count > 0)
         {
             nearestPotion = actives[0].position;
-            nearestDistance1 = Vector2.Distance(actives[0].transform.position, humanPosition);
+            nearestPotionDistance = Vector2.Distance(actives[0].transform.position, humanPosition);
             for (int i = 1; i < actives.Count; i++)
             {
-                if (Vector2.Distance(actives[i].transform.position, humanPosition) < nearestDistance1)
+                if (Vector2.Distance(actives[i].transform.position, humanPosition) < nearestPotionDistance)
                 {
                     nearestPotion = actives[i].position;
-                    nearestDistance1 = Vector2.Distance(actives[i].transform.position, humanPosition);
+                    nearestPotionDistance = Vector2.Distance(actives[i].transform.position, humanPosition);
                 }
             }
         }
@@ -119,13 +119,13 @@ public class AIManager : MonoBehaviour
         if (actives.Count > 0)
         {
             nearestPotion = actives[0].position;
-            nearestDistance1 = Vector2.Distance(actives[0].transform.position, humanPosition);
+            nearestPotionDistance = Vector2.Distance(actives[0].transform.position, humanPosition);
             for (int i = 1; i < actives.Count; i++)
             {
-                if (Vector2.Distance(actives[i].transform.position, humanPosition) < nearestDistance1)
+                if (Vector2.Distance(actives[i].transform.position, humanPosition) < nearestPotionDistance)
                 {
                     nearestPotion = actives[i].position;
-                    nearestDistance1 = Vector2.Distance(actives[i].transform.position, humanPosition);
+                    nearestPotionDistance = Vector2.Distance(actives[i].transform.position, humanPosition);
                 }
             }
         }

@@ -32,8 +32,8 @@ public class AttackTrigger : MonoBehaviour
                                 // A Body collider's parent carries the Human. The knockback
                                 // direction runs from the attacker to the hit collider.
                                 attackedHuman = otherCollider.transform.parent.GetComponent<Human>();
-                                bool a = attackedHuman.TakeDamage(ownerHuman,ownerHuman.attackDamage, (otherCollider.transform.position - ownerHuman.transform.position).normalized);
-                                if (a)
+                                bool isKilled = attackedHuman.TakeDamage(ownerHuman,ownerHuman.attackDamage, (otherCollider.transform.position - ownerHuman.transform.position).normalized);
+                                if (isKilled)
                                 {
                                     // A true result counts as a kill and refills stamina by whole
                                     // slots, then caps at maxStamina. With initialMaxStamina 100,

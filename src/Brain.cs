@@ -476,8 +476,8 @@ public class Brain : MonoBehaviour
             }
             else
             {
-                bool haveTurnedToStaminaPotion = TurnToHealthPotionIfNear();
-                if (!haveTurnedToStaminaPotion)
+                bool haveTurnedToHealthPotion = TurnToHealthPotionIfNear();
+                if (!haveTurnedToHealthPotion)
                 {
                     NewDirection = -targetdirection;
                     NewDirection.Normalize();
