@@ -203,8 +203,7 @@ public class DeadPanel : Panel
 
     private bool CanShowFreeSkinPieceButton () 
     {
-        int i;
-        for (i = 0; i < GameManager.Instance.gatchaSkinsList.Count; i++)
+        for (int i = 0; i < GameManager.Instance.gatchaSkinsList.Count; i++)
         {
             if (GameManager.Instance.gatchaSkinsList[i].isLocked)
             {

@@ -1164,7 +1164,7 @@ public class Human : MonoBehaviour
 
             if (dashSpeedSequence != null) { dashSpeedSequence.Kill(false); }
             dashSpeedSequence = DOTween.Sequence()
-            .Append(DOTween.To(() => attackUnitVector, v => attackUnitVector = v, ((Vector3)attackUnitVector).normalized * normalMovementSpeed, attackDuration * 2f).SetEase(Ease.InExpo));
+            .Append(DOTween.To(() => attackUnitVector, v => attackUnitVector = v, attackUnitVector.normalized * normalMovementSpeed, attackDuration * 2f).SetEase(Ease.InExpo));
         }
 
         attackFinishTime = Time.time + attackDuration * 2;
@@ -1767,7 +1767,7 @@ public class Human : MonoBehaviour
             SetHealth(health);
 
             // Score gained is healAmount/8 of the unit score.
-            GainScore(0, 0, true, (float)healAmount / 8f);
+            GainScore(0, 0, true, healAmount / 8f);
 
             if (pController != null && !pController.isFirstCookieBitten) { pController.FirstCookieBitten(); }
 
